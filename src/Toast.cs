@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Toast
+{
+	public void showToast(string message)
+	{
+		Debug.Log("Toast: " + message);
+	}
+}
