@@ -276,7 +276,7 @@ public class CamGarage : MonoBehaviour
             {
                 // This runs only while a car is time-locked. TimeLeft is a countdown in seconds,
                 // not the time elapsed.
-                tmpCountSec = 1f - tmpCountSec;
+                tmpCountSec -= 1f;
                 TimeLeft -= 1;
             }
             System.TimeSpan elapsedTime = System.TimeSpan.FromSeconds(TimeLeft);
