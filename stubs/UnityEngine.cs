@@ -50,7 +50,7 @@ namespace UnityEngine
 		{
 			Time.deltaTime = deltaTime;
 			Time.time += deltaTime;
-			foreach (MonoBehaviour behaviour in Behaviours().Where(b => !b.started))
+			foreach (MonoBehaviour behaviour in Behaviours().Where(b => !b.started && b.gameObject.activeSelf))
 			{
 				behaviour.started = true;
 				behaviour.Send("Start");
@@ -122,7 +122,6 @@ namespace UnityEngine
 			}
 		}
 
-		public override string ToString() { return name; }
 	}
 
 	public class GameObject : Object
