@@ -17,14 +17,22 @@ public abstract class GameTest
 	{
 		Engine.scene.ToList().ForEach(UnityEngine.Object.Destroy);
 		PlayerPrefs.DeleteAll();
-		Config.isInitailzed = false;
-		Config.FictifWidth = 800f;
-		Config.FictifHeight = 480f;
-		Config.Tablette = Config.MiniTablette = Config.Mini = false;
+		NewRun();
 		Config.AudioTime = 0;
 		Application.levelToLoad = null;
 		Application.platform = RuntimePlatform.Android;
 		Console.SetOut(log);
+	}
+
+	/// <summary>
+	/// Config as at launch, so that the next StartUp sets the game up again.
+	/// </summary>
+	protected static void NewRun()
+	{
+		Config.isInitailzed = false;
+		Config.FictifWidth = 800f;
+		Config.FictifHeight = 480f;
+		Config.Tablette = Config.MiniTablette = Config.Mini = false;
 	}
 
 	protected static void Start()

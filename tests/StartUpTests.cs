@@ -16,8 +16,7 @@ public class StartUpTests : GameTest
 		};
 		foreach (var screen in screens)
 		{
-			Config.isInitailzed = false;
-			Config.Tablette = Config.MiniTablette = Config.Mini = false;
+			NewRun();
 			Application.platform = screen.platform;
 			Host.Start(screen.width, screen.height, screen.dpi);
 			Assert.Equal((screen.tablette, screen.miniTablette, screen.mini), (Config.Tablette, Config.MiniTablette, Config.Mini));
@@ -26,16 +25,12 @@ public class StartUpTests : GameTest
 		Assert.Equal((SleepTimeout.NeverSleep, 1, 60), (Screen.sleepTimeout, QualitySettings.level, Application.targetFrameRate));
 
 		// 1280 x 720 is narrower than 1.82:1, so the virtual height follows the device's aspect.
-		Config.isInitailzed = false;
-		Config.FictifWidth = 800f;
-		Config.FictifHeight = 480f;
+		NewRun();
 		Start();
 		Assert.Equal((800f, 450f, 1.6f, 1.6f, 1.6f, 1.5f), (Config.FictifWidth, Config.FictifHeight, Config.WidthRatio, Config.HeightRatio, Config.WidthRealRatio, Config.HeightRealRatio));
 
 		// 2400 x 1080 is wider, so the virtual width stretches instead; WidthRealRatio uses the design width.
-		Config.isInitailzed = false;
-		Config.FictifWidth = 800f;
-		Config.FictifHeight = 480f;
+		NewRun();
 		Host.Start(2400, 1080, 320);
 		Assert.Equal(480f, Config.FictifHeight);
 		Assert.Equal(1066.667f, Config.FictifWidth, 3);
