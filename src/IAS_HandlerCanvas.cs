@@ -56,7 +56,7 @@ public class IAS_HandlerCanvas : MonoBehaviour{
 		Texture2D tex = IAS_Manager.Instance.GetAdTexture(bannerID, backscreen_ad) as Texture2D;
 		if(tex != null)
 		{
-			SelfImage.sprite = Sprite.Create(tex,new Rect(0,0,tex.width, tex.height), new Vector2(tex.width/2f,tex.height/2f));
+			SelfImage.sprite = Sprite.Create(tex,new Rect(0,0,tex.width, tex.height), new Vector2(0.5f,0.5f));
 			textureSet = true;
 			LastUpdated = Time.time;
 		}
