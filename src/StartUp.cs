@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityDebug = UnityEngine.Debug;
 
 public class StartUp : MonoBehaviour
 {
@@ -54,7 +53,7 @@ public class StartUp : MonoBehaviour
 				Utils.Log("Mini : " + Config.Mini + " - Tablette : " + Config.Tablette + " - MiniTablette : " + Config.MiniTablette + " - DPI : " + Screen.dpi + "(" + Screen.width + ")");
 			}
 			
-			float aspect = (float)maxSide / (float)minSide;
+			float aspect = (float)maxSide / minSide;
 			// Uses FictifWidth before it is adjusted below, so this order matters.
 			Config.WidthRealRatio = maxSide / Config.FictifWidth;
 			// Wider than 1.82:1 stretches FictifWidth; otherwise FictifHeight changes so the
@@ -114,7 +113,7 @@ public class StartUp : MonoBehaviour
 		
 		if (Config.DEBUG)
 		{
-			UnityDebug.Log("LOW FPS : " + Config.LOW_FPS);
+			Debug.Log("LOW FPS : " + Config.LOW_FPS);
 		}
 		
 		/* Invoque ClicButton */
