@@ -53,7 +53,7 @@ public class CamGarage : MonoBehaviour
     float Speed = 10.0f;
     float DistanceDefault = 5.6f;
     int AngleDefault = 12;
-    Vector2 minAngle = new Vector2(-10f, 15f);
+    Vector2 pitchLimits = new Vector2(-10f, 15f);
     Vector3 Target = new Vector3(0f, 0.5f, 0f);
     Vector3 rotateView = new Vector3(0f, 45f, 0f);
     float TOUCH_SCALE_FACTOR = 0.1f;
@@ -279,8 +279,8 @@ public class CamGarage : MonoBehaviour
                 tmpCountSec -= 1f;
                 TimeLeft -= 1;
             }
-            System.TimeSpan elapsedTime = System.TimeSpan.FromSeconds(TimeLeft);
-            txtTimeUnlock.text = string.Format("{0:D2}h {1:D2}m {2:D2}s", elapsedTime.Hours, elapsedTime.Minutes, elapsedTime.Seconds);
+            System.TimeSpan remainingTime = System.TimeSpan.FromSeconds(TimeLeft);
+            txtTimeUnlock.text = string.Format("{0:D2}h {1:D2}m {2:D2}s", remainingTime.Hours, remainingTime.Minutes, remainingTime.Seconds);
         }
     }
     public void PreviousCar()
@@ -455,7 +455,7 @@ public class CamGarage : MonoBehaviour
         }
         rotateView += new Vector3(x, y, 0);
         // Pitch is held between -10 and 15 degrees above the default camera angle.
-        rotateView.x = Mathf.Clamp(rotateView.x, minAngle.x, minAngle.y);
+        rotateView.x = Mathf.Clamp(rotateView.x, pitchLimits.x, pitchLimits.y);
     }
 
     public void clickBack()
