@@ -5,9 +5,6 @@ using UnityEngine;
 public class CarInfo : MonoBehaviour
 {
 
-    /// <summary>
-    /// The ID also forms the purchase key "iap-&lt;ID&gt;" and the colour keys.
-    /// </summary>
     public Material MainTexture;
     public bool canColor;
     [Header("IAP")]
@@ -15,6 +12,9 @@ public class CarInfo : MonoBehaviour
     public float Price;
     public bool TimeToUnlock;
     public bool DateToUnlock;
+    /// <summary>
+    /// The ID also forms the purchase key "iap-&lt;ID&gt;" and the colour keys.
+    /// </summary>
     public string ID = string.Empty;
     [Header("INFO")]
     public string Name = string.Empty;
